@@ -107,6 +107,7 @@ namespace SMSTSLogParser.Tests
                 text.Text = "Capture";
                 search.PerformClick();
                 Assert.Equal("Capture was not found", message);
+                Raise(search, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                 Assert.False(ui.Get<Button>("btnNext").Enabled);
             }
         }

@@ -613,6 +613,7 @@ namespace SMSTSLogParser
             else
             {
                 textFound = false;
+                findPos = -1;
                 _ = MessageBox.Show(keyword + @" was not found");
             }
         }
