@@ -85,8 +85,10 @@ namespace SMSTSLogParser.Tests
             });
             Button getLogs = Get<Button>("btnGetLogs");
             getLogs.PerformClick();
+            DateTime deadline = DateTime.Now.AddSeconds(30);
             while (!getLogs.Enabled)
             {
+                Assert.True(DateTime.Now < deadline, "The parse did not finish.");
                 Application.DoEvents();
                 Thread.Sleep(10);
             }

@@ -47,7 +47,15 @@ namespace SMSTSLogParser.Tests
                     Entry("The condition for the action (Cond) is evaluated to be false", "08:08:00"),
                     Entry("The action (Skip) has been skipped because the condition is evaluated to be false", "08:08:00"),
                     Entry("Step ignored action failure and continue execution", "08:08:00"),
-                    Entry("The execution engine ignored the failure of the action (Fail)", "08:09:00"));
+                    Entry("The execution engine ignored the failure of the action (Fail)", "08:09:00"),
+                    Entry(Bang, "08:10:00"),
+                    Entry("Run command line: BadDate after a step", "08:10:00", "13-45-2026"),
+                    Entry(Bang, "08:11:00"),
+                    Entry("Expand a string: %BadDate%", "08:11:00"),
+                    Entry("Run command line: BadDate after Expand", "08:11:00", "13-45-2026"),
+                    Entry(Bang, "08:12:00"),
+                    Entry("Expand a string: %Cut%", "08:12:00"),
+                    "<![LOG[Run command line: Cut off at the end of the file");
 
                 string text = ui.Parse();
 
@@ -67,6 +75,8 @@ namespace SMSTSLogParser.Tests
                 Assert.Contains(" - The action (Skip) has been skipped because the condition is evaluated to be false", text);
                 Assert.Contains(" - Step ignored action failure and continue execution", text);
                 Assert.Contains(" - The execution engine ignored the failure of the action (Fail)", text);
+                Assert.DoesNotContain("Cut off", text);
+                Assert.Contains("Parsed 1 log(s) in ", text);
             }
         }
     }

@@ -325,40 +325,46 @@ namespace SMSTSLogParser
                                                 if (line != null)
                                                 {
                                                     entry = line;
-                                                    while (!line.Contains("]LOG]!>"))
+                                                    while (line != null && !line.Contains("]LOG]!>"))
                                                     {
                                                         line = reader.ReadLine();
                                                         entry += line;
                                                     }
                                                     LineText el = ParseLine(entry);
-                                                    if (el.LogEntry.Contains("continueOnError:True"))
+                                                    if (el != null)
                                                     {
-                                                        Output(sb.ToString(), log);
-                                                        sb.Clear();
-                                                        Output(el.LogEntryTime.ToString() + @" - " + el.LogEntry + Environment.NewLine, log, false, true);
-                                                    }
-                                                    else
-                                                    {
-                                                        _ = sb.AppendLine(el.LogEntryTime.ToString() + @" - " + el.LogEntry);
+                                                        if (el.LogEntry.Contains("continueOnError:True"))
+                                                        {
+                                                            Output(sb.ToString(), log);
+                                                            sb.Clear();
+                                                            Output(el.LogEntryTime.ToString() + @" - " + el.LogEntry + Environment.NewLine, log, false, true);
+                                                        }
+                                                        else
+                                                        {
+                                                            _ = sb.AppendLine(el.LogEntryTime.ToString() + @" - " + el.LogEntry);
+                                                        }
                                                     }
                                                 }
                                             }
                                             else
                                             {
                                                 LineText enl = ParseLine(entry);
-                                                endTime = enl.LogEntryTime;
-                                                TimeSpan tsStepTime = endTime - startTime;
-                                                if (enl.LogEntry.StartsWith(@"Failed to run the action"))
+                                                if (enl != null)
                                                 {
-                                                    Output(sb.ToString(), log);
-                                                    sb.Clear();
-                                                    Output(enl.LogEntryTime.ToString() + @" - " + enl.LogEntry + Environment.NewLine, log, true);
+                                                    endTime = enl.LogEntryTime;
+                                                    TimeSpan tsStepTime = endTime - startTime;
+                                                    if (enl.LogEntry.StartsWith(@"Failed to run the action"))
+                                                    {
+                                                        Output(sb.ToString(), log);
+                                                        sb.Clear();
+                                                        Output(enl.LogEntryTime.ToString() + @" - " + enl.LogEntry + Environment.NewLine, log, true);
+                                                    }
+                                                    else
+                                                    {
+                                                        _ = sb.AppendLine(enl.LogEntryTime.ToString() + @" - " + enl.LogEntry);
+                                                    }
+                                                    _ = sb.AppendLine(@"** Time Taken on Step = " + tsStepTime);
                                                 }
-                                                else
-                                                {
-                                                    _ = sb.AppendLine(enl.LogEntryTime.ToString() + @" - " + enl.LogEntry);
-                                                }
-                                                _ = sb.AppendLine(@"** Time Taken on Step = " + tsStepTime);
                                             }
                                         }
                                     }
