@@ -519,7 +519,7 @@ namespace SMSTSLogParser
         {
             if (textFound == true)
             {
-                if (e.KeyValue == 114)
+                if (e.KeyCode == Keys.F3)
                 {
                     if (lastButtonPressed == Btn.Next || lastButtonPressed == Btn.Search)
                     {
@@ -535,7 +535,7 @@ namespace SMSTSLogParser
 
         private void TextBox1_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == 13)
+            if (e.KeyChar == (char)Keys.Enter)
             {
                 if (!string.IsNullOrWhiteSpace(textBox1.Text))
                 {
@@ -547,9 +547,9 @@ namespace SMSTSLogParser
 
         private void TextBox1_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue != 114)
+            if (e.KeyCode != Keys.F3)
             {
-                if (e.KeyValue != 13)
+                if (e.KeyCode != Keys.Enter)
                 {
                     btnNext.Enabled = false;
                     btnPrev.Enabled = false;
@@ -708,7 +708,7 @@ namespace SMSTSLogParser
         {
             if (textFound == true)
             {
-                if (e.KeyValue == 114)
+                if (e.KeyCode == Keys.F3)
                 {
                     if (lastButtonPressed == Btn.Next)
                     {
