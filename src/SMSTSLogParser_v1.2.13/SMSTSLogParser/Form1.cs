@@ -303,7 +303,7 @@ namespace SMSTSLogParser
                                     }
                                     else if (l.LogEntry.StartsWith(@"Set a global environment variable _SMSTSCurrentActionName"))
                                     {
-                                        string[] entryStep = l.LogEntry.ToString().Split('=');
+                                        string[] entryStep = l.LogEntry.Split('=');
                                         startTime = l.LogEntryTime;
                                         _ = sb.AppendLine();
                                         _ = sb.AppendLine(startTime.ToString() + @" - Evaluating: (" + entryStep[1] + @")");
