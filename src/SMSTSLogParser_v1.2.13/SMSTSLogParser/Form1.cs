@@ -742,11 +742,11 @@ namespace SMSTSLogParser
             }
         }
 
-        private void Output(string text, StreamWriter sw, bool highlightRed = false, bool highlightYellow = false)
+        private void Output(string text, StreamWriter log, bool highlightRed = false, bool highlightYellow = false)
         {
             if (readWrite == true)
             {
-                sw.Write(text);
+                log.Write(text);
             }
             if (richTextBox1.InvokeRequired == true)
             {
